@@ -15,7 +15,7 @@ namespace DistributedCacheDataProvider
         /// With no text given the command lists the root of drive C.
         /// </summary>
         private string _CommandText = "C:\\";
-        CommandType _CommandType;
+        CommandType _CommandType = CommandType.Text;
         private int _CommandTimeout = 0;
         private DbConnection _Connection;
         private DbParameterCollection _Parameters = null;
@@ -180,7 +180,7 @@ namespace DistributedCacheDataProvider
             {
                 Debug.WriteLine("DistributedCacheCommand.get_CommandType",
                     "DistributedCacheCommand");
-                // Until it is set, this returns the default enum value, which is CommandType.Text.
+                // Until it is set, this returns the field's starting value, CommandType.Text.
                 return _CommandType;
             }
             set

@@ -133,6 +133,7 @@ namespace Tests
         public void CommandRulesAndErrorPaths()
         {
             DbCommand command = OpenCommand();
+            Assert.Equal(CommandType.Text, command.CommandType);
             Assert.Throws<NotSupportedException>(() => command.CommandTimeout = 5);
             Assert.Throws<NotSupportedException>(() => command.CommandType = CommandType.StoredProcedure);
 
