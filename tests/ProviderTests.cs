@@ -72,7 +72,7 @@ namespace Tests
             {
                 Assert.True(reader.HasRows);
                 Assert.Equal(new[] { "Name", "Size", "Type", "CreationDate" },
-                    new[] { 0, 1, 2, 3 }.Select(i => (string)reader.GetSchemaTable().Rows[i]["ColumnName"]));
+                    reader.GetSchemaTable().Rows.Cast<DataRow>().Select(row => (string)row["ColumnName"]));
                 while (reader.Read())
                 {
                     Assert.True(reader.GetDateTime(3) > DateTime.Now.AddHours(-1));
