@@ -215,7 +215,7 @@ namespace DistributedCacheDataProvider
         {
             get
             {
-                Debug.WriteLine("DistributedCacheCommand.set_Parameters",
+                Debug.WriteLine("DistributedCacheCommand.get_Parameters",
                     "DistributedCacheCommand");
                 // Reading Parameters always throws, so there is no way to attach parameters to the
                 // folder path.

@@ -147,7 +147,7 @@ namespace DistributedCacheDataProvider
         {
             get
             {
-                Debug.WriteLine("DistributedCacheConnection.get_ConnectionState",
+                Debug.WriteLine("DistributedCacheConnection.get_State",
                     "DistributedCacheConnection");
                 return _State;
             }

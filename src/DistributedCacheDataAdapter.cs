@@ -65,7 +65,7 @@ namespace DistributedCacheDataProvider
             StatementType statementType,
             DataTableMapping tableMapping)
         {
-            Debug.WriteLine("MDirDataReader.CreateRowUpdatedEvent",
+            Debug.WriteLine("DistributedCacheDataAdapter.CreateRowUpdatedEvent",
                 "DistributedCacheDataAdapter");
             // Throws before any event args object exists; the return after it is never reached.
             NotSupported();
@@ -97,7 +97,7 @@ namespace DistributedCacheDataProvider
         /// </summary>
         protected override void OnRowUpdating(RowUpdatingEventArgs args)
         {
-            Debug.WriteLine("DistributedCacheDataAdapter.get_OnRowUpdating",
+            Debug.WriteLine("DistributedCacheDataAdapter.OnRowUpdating",
                 "DistributedCacheDataAdapter");
         }
     }

@@ -43,7 +43,7 @@ namespace DistributedCacheDataProvider
         public System.Data.DataTable GetSchema(string collectionName)
         {
             Debug.WriteLine("DistributedCacheSchema.GetSchema(string collectionName)",
-              "DistributedCacheConnection");
+              "DistributedCacheSchema");
 
             // The cache client is fetched but not used, though failures reaching the cache still
             // throw from here.
@@ -61,9 +61,9 @@ namespace DistributedCacheDataProvider
         public System.Data.DataTable GetSchema(string collectionName, string[] restrictionValues)
         {
             Debug.WriteLine("DistributedCacheSchema.GetSchema(string collectionName, string[] restrictionValues)",
-              "DistributedCacheConnection");
+              "DistributedCacheSchema");
             Debug.WriteLine("DistributedCacheSchema.GetSchema(string collectionName)",
-              "DistributedCacheConnection");
+              "DistributedCacheSchema");
 
             // collectionName and restrictionValues are not used; the result is always the one-row
             // test table.
