@@ -6,7 +6,7 @@ using DistributedCacheDataProvider;
 namespace Example
 {
     /// <summary>
-    /// Does a host's part: loads the provider by invariant name and runs its jobs on one folder.
+    /// Does a host's part: loads the provider by invariant name and uses it on one folder.
     /// </summary>
     public static class Program
     {
